@@ -1,0 +1,28 @@
+public enum GvrKeyboardError
+{
+    UNKNOWN = 0,
+    SERVICE_NOT_CONNECTED = 1,
+    NO_LOCALES_FOUND = 2,
+    SDK_LOAD_FAILED = 3,
+}
+
+public enum GvrKeyboardEvent
+{
+    /// <summary>
+    /// Values 0 to 3 match GvrKeyboardError one to one.
+    /// </summary>
+    GVR_KEYBOARD_ERROR_UNKNOWN = 0,
+    GVR_KEYBOARD_ERROR_SERVICE_NOT_CONNECTED = 1,
+    GVR_KEYBOARD_ERROR_NO_LOCALES_FOUND = 2,
+    GVR_KEYBOARD_ERROR_SDK_LOAD_FAILED = 3,
+    GVR_KEYBOARD_SHOWN = 4,
+    GVR_KEYBOARD_HIDDEN = 5,
+    GVR_KEYBOARD_TEXT_UPDATED = 6,
+    GVR_KEYBOARD_TEXT_COMMITTED = 7,
+}
+
+public enum GvrKeyboardInputMode
+{
+    DEFAULT = 0,
+    NUMERIC = 1,
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class MyDeviceSettings : MonoBehaviour {
+
+    public static string device = "cardboard";
+
+	// Use this for initialization
+	void Start () {
+        string tmp = PlayerPrefs.GetString("myDevice");
+        // Defaults to "cardboard" when nothing was saved.
+        if (tmp == string.Empty || tmp == null) device = "cardboard";
+        else device = tmp;
+
+        Debug.Log(device);
+        UIToggle[] toggles = GetComponentsInChildren<UIToggle>();
+        foreach (UIToggle t in toggles)
+        {
+            // Toggles are matched by GameObject name, so their names must equal the stored device
+            // strings.
+            if (device == t.name)
+            {
+                t.value = true;
+            }
+        }
+    }
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+    public void ChangeDevice(UIToggle input)
+    {
+        // Only the toggle turning on is saved; turning one off keeps the previous device.
+        if (input.value)
+        {
+            device = input.transform.name;
+            PlayerPrefs.SetString("myDevice", device);
+        }
+
+    }
+}
