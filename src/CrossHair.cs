@@ -34,7 +34,7 @@ public class CrossHair : MonoBehaviour
     {
 
         // The fill ring follows only hold-type buttons while they are in focus.
-        if (current != null && current.clickType == ClickType.HOLD && current.State == VRButtonState.FOCUS)
+        if (current != null && current.clickType == ClickType.TIME && current.State == VRButtonState.FOCUS)
         {
             timer.fillAmount = current.TimerNormalized;
         }

@@ -39,4 +39,13 @@ public class MyDeviceSettings : MonoBehaviour {
         }
 
     }
+
+    /// <summary>
+    /// MyCardboard asks for this on turning to landscape; the API object survives the scene load,
+    /// so the viewer is switched on from there.
+    /// </summary>
+    void loadViewerSettings()
+    {
+        API.Instance.StartCoroutine(API.Instance.EnableViewer());
+    }
 }

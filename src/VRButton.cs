@@ -1,21 +1,6 @@
 using UnityEngine;
 using FENTELIX;
 
-public enum ClickType {
-	NORMAL,
-	NEAR,
-	TOUCH,
-	SELECTION,
-	NONE
-}
-
-public enum VRButtonState {
-	NONE,
-	HOVER,
-	FOCUS,
-	CLICK
-}
-
 public class VRButton : MonoBehaviour {
 
 	public delegate void Callback();
@@ -175,12 +160,12 @@ public class VRButton : MonoBehaviour {
 	}
 	public bool debugClick = false;
 	/// <summary>
-	/// Only FOCUS advances the timer: NORMAL clicks after ClickDelay seconds, NEAR clicks after 0.1
+	/// Only FOCUS advances the timer: TIME clicks after ClickDelay seconds, NEAR clicks after 0.1
 	/// s once the crosshair is within activationDistance of the button centre.
 	/// </summary>
 	void Update () {
 		if(vrButtonState == VRButtonState.FOCUS) {
-			if(clickType == ClickType.NORMAL) {
+			if(clickType == ClickType.TIME) {
 				
 				clickTimer += Time.deltaTime;
 				if(clickTimer > ClickDelay) {

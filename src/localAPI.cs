@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine.UI;
 
-public delegate void buttonDelegate(VRButton vrButton);
-
 public class localAPI : MonoBehaviour
 {
     public delegate void SetVrView(vrView vrview);

@@ -65,6 +65,7 @@ public class myNet : NetworkBehaviour {
 		}
 
 		Debug.Log("RPC Command on " + gameObject.name + " :" + cmd);
+		FindObjectOfType<MyNetControl>().gameObject.SendMessage("NetworkEvent", cmd);
 	}
 	
 	public override void OnNetworkDestroy()
