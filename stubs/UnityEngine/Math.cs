@@ -122,7 +122,7 @@ namespace UnityEngine
             double a = angle % 360;
             if (a < 0) a += 360;
             if (a > 359.9999) a = 0;
-            return (float)a;
+            return (float)a + 0f;
         }
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
