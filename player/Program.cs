@@ -50,7 +50,7 @@ namespace Player
         {
             int hash = line.IndexOf('#');
             if (hash >= 0) line = line.Substring(0, hash);
-            string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = Words(line);
             if (words.Length == 0) return true;
             try
             {
@@ -61,6 +61,19 @@ namespace Player
                 Console.WriteLine("[player] " + e.Message);
             }
             return true;
+        }
+
+        /// <summary>Splits on blanks; "double quotes" keep a name with blanks in one word.</summary>
+        static string[] Words(string line)
+        {
+            List<string> words = new List<string>();
+            string[] quoted = line.Split('"');
+            for (int i = 0; i < quoted.Length; i++)
+            {
+                if (i % 2 == 1) words.Add(quoted[i]);
+                else words.AddRange(quoted[i].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+            }
+            return words.ToArray();
         }
 
         static bool Execute(string command, string[] a)

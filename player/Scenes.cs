@@ -264,6 +264,10 @@ namespace Player
                 {
                     Mesh(Obj("left", p), sphereMaterial);
                     Mesh(Obj("right", p), sphereMaterial);
+                    GameObject bird = Obj("bird", p, 2, 1, 4);
+                    GameObject perch = Obj("perch", p, 2, 0, 4);
+                    Mesh(perch);
+                    Add<RandomObjectActivator>(perch, r => r.ObjectToActivate = bird);
                 });
             });
 
@@ -273,7 +277,9 @@ namespace Player
             vrView sphereView = Add<vrView>(sphere, v => { v.id = 1; v.isMaster = true; v.path = "sphere.jpg"; v.stereo = false; v.convergence = 1; });
             vrView stereoView = Add<vrView>(stereo, v => { v.id = 2; v.path = "stereo.jpg"; v.stereo = true; v.convergence = 1; });
             vrView cubeView = Add<vrView>(cube, v => { v.id = 3; v.cube = true; v.path = StreamingUrl("cube") + "/"; v.convergence = 1; v.useLighting = true; v.key = "view_cube"; });
-            GazeButton("goStereo", sphere, stereoView, -3.5f, 0, 3.5f);
+            GameObject goStereo = GazeButton("goStereo", sphere, stereoView, -3.5f, 0, 3.5f);
+            goStereo.GetComponent<vrGoTo>().addPingPongScale = true;
+            goStereo.GetComponent<vrGoTo>().duration = 1;
             GameObject goCube = GazeButton("goCube", sphere, cubeView, 3.5f, 0, 3.5f);
             GameObject hint = Obj("lockedHint", goCube, 0, 1, 0);
             Add<UISprite>(hint);
@@ -340,10 +346,6 @@ namespace Player
             Add<RandomSoundPlayer>(cricket, r => r.randomFac = 3);
 
             GameObject decor = Obj("decor");
-            GameObject surprise = Obj("surprise", decor, 0, 0, -10);
-            GameObject activator = Obj("randomActivator", decor, 0, 0, -10);
-            Mesh(activator);
-            Add<RandomObjectActivator>(activator, r => r.ObjectToActivate = surprise);
             GameObject leaves = Obj("leaves", decor, 0, 0, 8);
             Mesh(leaves);
             Add<DisableWhenNotVisible>(leaves);
