@@ -14,7 +14,10 @@ namespace UnityEngine
 
         public WWW(string url)
         {
+            // While a load is in flight the frames keep pace with the clock, as they would on a device.
+            Engine.realtimeUsers++;
             load = Task.Run(() => Fetch(url));
+            load.ContinueWith(t => Engine.mainThread.Enqueue(() => Engine.realtimeUsers--));
         }
 
         static async Task<byte[]> Fetch(string url)
