@@ -417,7 +417,8 @@ namespace Player
         {
             Host();
             MyNetControl control = GameObject.Find("network").GetComponent<MyNetControl>();
-            GameObject menu = Obj("networkMenue", GameObject.Find("UI Root (3D)"), 0, 0, 3);
+            // The server list is 2D UI, drawn by its own camera away from the panorama.
+            GameObject menu = Obj("networkMenue", Obj("UI Root (2D)", null, 0, -1000, 0));
             Add<TweenScale>(menu, t => { t.from = Vector3.zero; t.to = Vector3.one; t.enabled = false; });
             GameObject master = Obj("master", menu, 0, 1, 0);
             Button(master, () => control.clickServer(UICamera.lastHit.collider.gameObject));

@@ -143,7 +143,7 @@ namespace UnityEngine.Networking
     /// <summary>One TCP connection: lines of "KIND\tNAME\tJSON", read on a background thread and handled in the frame loop.</summary>
     internal sealed class Link
     {
-        internal static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
+        internal static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, IgnoreReadOnlyProperties = true };
         readonly TcpClient tcp;
         readonly StreamWriter writer;
         internal GameObject player;
