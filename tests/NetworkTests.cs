@@ -26,7 +26,8 @@ namespace Tests
         [Fact]
         public void ViewerJoinsFollowsTheHostAndLeavesForGood()
         {
-            PlayerProcess host = PlayerProcess.Start("host").Send("seconds 5\nprint clientHead_other");
+            PlayerProcess host = PlayerProcess.Start("host").Send("seconds 6\nprint clientHead_other");
+            Assert.True(host.WaitFor("StartHost"), host.Output);
             PlayerProcess viewer = PlayerProcess.Start("viewer").Send(Join);
             Assert.True(host.WaitFor("clientHead_other active=True"), host.Output + viewer.Output);
             host.Send("call clientHead_other myNet.RpcDoOnClient ALIGN:90\nseconds 4");
@@ -46,13 +47,15 @@ namespace Tests
         [Fact]
         public void LostHostIsSearchedForAndJoinedAgain()
         {
-            PlayerProcess first = PlayerProcess.Start("host").Send("seconds 4\nquit");
+            PlayerProcess first = PlayerProcess.Start("host").Send("seconds 6\nquit");
+            Assert.True(first.WaitFor("StartHost"), first.Output);
             PlayerProcess viewer = PlayerProcess.Start("viewer").Send(Join);
             Assert.True(viewer.WaitFor("clientHead_me active=True"), viewer.Output);
             first.Finish();
             viewer.Send("seconds 1\nprint network MyDiscovery.running");
             Assert.True(viewer.WaitFor("network MyDiscovery.running = True"), viewer.Output);
             PlayerProcess second = PlayerProcess.Start("host").Send("seconds 4");
+            Assert.True(second.WaitFor("StartHost"), second.Output);
             viewer.Send("seconds 3\nprint clientHead_me");
             string output = viewer.Finish();
             second.Finish();
