@@ -98,7 +98,7 @@ public class TweenScale : UITweener
 public class TweenAlpha : UITweener
 {
     public float from = 1;
-    public float to = 1;
+    internal float to = 1;
 
     protected override void OnUpdate(float value)
     {

@@ -125,7 +125,7 @@ namespace UnityEngine.Networking
         internal readonly Dictionary<string, string> synced = new Dictionary<string, string>();
 
         public bool isServer { get; internal set; }
-        public bool isLocalPlayer { get; internal set; }
+        internal bool isLocalPlayer { get; set; }
 
         public virtual void OnStartServer() { }
         public virtual void OnStartClient() { }

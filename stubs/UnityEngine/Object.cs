@@ -121,8 +121,6 @@ namespace UnityEngine
             set { owner.name = value; }
         }
 
-        public string tag { get { return owner.tag; } }
-
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
@@ -190,7 +188,7 @@ namespace UnityEngine
             if (!asset) Engine.objects.Add(this);
         }
 
-        public GameObject(string name) : this()
+        internal GameObject(string name) : this()
         {
             this.name = name;
         }

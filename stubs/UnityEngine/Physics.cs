@@ -33,7 +33,7 @@ namespace UnityEngine
 
     public sealed class BoxCollider : Collider
     {
-        public Vector3 center { get; set; } = Vector3.zero;
+        internal Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
 
         internal override float Intersect(Ray ray)
@@ -97,7 +97,7 @@ namespace UnityEngine
     {
         float endsAt = -1;
 
-        public AudioClip clip { get; set; }
+        internal AudioClip clip { get; set; }
         public bool loop { get; set; }
 
         public void Play()

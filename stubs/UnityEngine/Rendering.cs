@@ -169,8 +169,8 @@ namespace UnityEngine
         internal int w, h;
         internal byte[] pixels;
 
-        public int width { get { return w; } }
-        public int height { get { return h; } }
+        internal int width { get { return w; } }
+        internal int height { get { return h; } }
         public TextureWrapMode wrapMode { get; set; }
         public int anisoLevel { get; set; }
 

@@ -16,7 +16,7 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name { get { return sceneName; } }
-        public int buildIndex { get; }
+        internal int buildIndex { get; }
     }
 
     public class SceneManager
