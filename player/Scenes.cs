@@ -31,7 +31,7 @@ namespace Player
                 UnityEngine.VR.VRSettings.enabled = true;
             }
             API.isViewer = scene == "viewer";
-            Engine.LoadScene(scene, scene == "menu" ? 0 : scene == "vr" ? 1 : -1);
+            Engine.LoadScene(scene);
             return true;
         }
 

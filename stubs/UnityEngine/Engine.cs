@@ -37,7 +37,6 @@ namespace UnityEngine
         internal static readonly Dictionary<int, string> sceneNames = new Dictionary<int, string>();
         internal static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         internal static string activeScene = "";
-        internal static int activeSceneIndex = -1;
         internal static int? pendingScene;
 
         // ---------- messages ----------
@@ -302,7 +301,7 @@ namespace UnityEngine
             {
                 int index = pendingScene.Value;
                 pendingScene = null;
-                LoadScene(sceneNames[index], index);
+                LoadScene(sceneNames[index]);
             }
             Input.EndFrame();
             // While a network link is open the frames keep pace with the clock, so that two players can talk.
@@ -344,14 +343,13 @@ namespace UnityEngine
         }
 
         // ---------- scenes ----------
-        internal static void LoadScene(string name, int index)
+        internal static void LoadScene(string name)
         {
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
             activeScene = name;
-            activeSceneIndex = index;
             Build(sceneBuilders[name]);
-            SceneManagement.SceneManager.RaiseLoaded(new SceneManagement.Scene(name, index));
+            SceneManagement.SceneManager.RaiseLoaded(new SceneManagement.Scene(name));
         }
 
         /// <summary>Runs a builder with Awake held back, then wakes what it made, as a loaded scene wakes.</summary>

@@ -23,7 +23,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        internal int fingerId { get; set; }
         public TouchPhase phase { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
@@ -45,7 +44,7 @@ namespace UnityEngine
             int finger = touches.Count;
             Vector2 last;
             Vector2 delta = phase != TouchPhase.Began && lastTouch.TryGetValue(finger, out last) ? position - last : Vector2.zero;
-            touches.Add(new Touch { fingerId = finger, phase = phase, position = position, deltaPosition = delta, deltaTime = Engine.FrameTime });
+            touches.Add(new Touch { phase = phase, position = position, deltaPosition = delta, deltaTime = Engine.FrameTime });
             if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) lastTouch.Remove(finger);
             else lastTouch[finger] = position;
         }

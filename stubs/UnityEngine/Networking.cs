@@ -125,7 +125,6 @@ namespace UnityEngine.Networking
         internal readonly Dictionary<string, string> synced = new Dictionary<string, string>();
 
         public bool isServer { get; internal set; }
-        internal bool isLocalPlayer { get; set; }
 
         public virtual void OnStartServer() { }
         public virtual void OnStartClient() { }
@@ -308,7 +307,6 @@ namespace UnityEngine.Networking
                 link.player = Instantiate(playerPrefab);
                 foreach (NetworkBehaviour nb in link.player.GetComponents<NetworkBehaviour>())
                 {
-                    nb.isLocalPlayer = true;
                     nb.OnStartClient();
                     nb.OnStartLocalPlayer();
                 }

@@ -144,12 +144,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { floats[name] = value; }
 
-        internal float GetFloat(string name)
-        {
-            float value;
-            return floats.TryGetValue(name, out value) ? value : 0;
-        }
-
         public void SetTexture(string name, Texture value) { textures[name] = value; }
 
         internal Texture GetTexture(string name)

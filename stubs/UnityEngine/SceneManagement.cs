@@ -9,14 +9,12 @@ namespace UnityEngine.SceneManagement
     {
         readonly string sceneName;
 
-        internal Scene(string name, int index)
+        internal Scene(string name)
         {
             sceneName = name;
-            buildIndex = index;
         }
 
         public string name { get { return sceneName; } }
-        internal int buildIndex { get; }
     }
 
     public class SceneManager
@@ -46,7 +44,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene()
         {
-            return new Scene(Engine.activeScene, Engine.activeSceneIndex);
+            return new Scene(Engine.activeScene);
         }
     }
 }

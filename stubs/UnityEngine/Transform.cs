@@ -78,8 +78,6 @@ namespace UnityEngine
             newParent.children.Add(this);
         }
 
-        internal Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public int childCount { get { return children.Count; } }
