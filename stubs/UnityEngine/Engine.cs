@@ -132,11 +132,9 @@ namespace UnityEngine
         // ---------- lifecycle ----------
         internal static Component AddComponent(GameObject go, Type type)
         {
-            Component c;
             if (type == typeof(Transform)) return go.transform;
-            c = (Component)Activator.CreateInstance(type, true);
+            Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = go;
-            c.name = go.name;
             go.components.Add(c);
             if (deferAwake == 0 && go.activeInHierarchy) Wake(c);
             return c;
