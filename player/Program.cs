@@ -202,27 +202,28 @@ namespace Player
             string[] parts = target.Split('.');
             object owner = Component(Find(path), parts[0]);
             for (int i = 1; i < parts.Length - 1; i++) owner = Member(owner, parts[i]);
-            string name = parts[parts.Length - 1];
-            Type type = owner.GetType();
-            FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
-            PropertyInfo prop = type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
-            if (field != null) field.SetValue(owner, Value(text, field.FieldType));
-            else if (prop != null) prop.SetValue(owner, Value(text, prop.PropertyType));
-            else throw new PlayerException(type.Name + " has no " + name);
+            MemberInfo member = Lookup(owner, parts[parts.Length - 1]);
+            if (member is FieldInfo field) field.SetValue(owner, Value(text, field.FieldType));
+            else ((PropertyInfo)member).SetValue(owner, Value(text, ((PropertyInfo)member).PropertyType));
         }
 
         static object Member(object owner, string name)
         {
+            MemberInfo member = Lookup(owner, name);
+            return member is FieldInfo field ? field.GetValue(owner) : ((PropertyInfo)member).GetValue(owner);
+        }
+
+        /// <summary>A field or property of the object's type or its bases, public or not, static or not.</summary>
+        static MemberInfo Lookup(object owner, string name)
+        {
             if (owner == null || (owner is UnityEngine.Object o && o == null)) throw new PlayerException("null before ." + name);
-            Type type = owner.GetType();
-            for (Type t = type; t != null; t = t.BaseType)
+            const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
             {
-                FieldInfo field = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                if (field != null) return field.GetValue(field.IsStatic ? null : owner);
-                PropertyInfo prop = t.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                if (prop != null) return prop.GetValue(prop.GetMethod.IsStatic ? null : owner);
+                MemberInfo member = (MemberInfo)t.GetField(name, any) ?? t.GetProperty(name, any);
+                if (member != null) return member;
             }
-            throw new PlayerException(type.Name + " has no " + name);
+            throw new PlayerException(owner.GetType().Name + " has no " + name);
         }
 
         /// <summary>Text to a value: numbers, true/false, enum names, "x,y,z" vectors, @PATH or @PATH:Component.</summary>

@@ -277,7 +277,17 @@ namespace UnityEngine
             frame++;
             Time.now += FrameTime;
             Action work;
-            while (mainThread.TryDequeue(out work)) Invoke(work.Target, work.Method, null);
+            while (mainThread.TryDequeue(out work))
+            {
+                try
+                {
+                    work();
+                }
+                catch (Exception e)
+                {
+                    LogException(e);
+                }
+            }
             foreach (Action hook in frameHooks.ToArray()) hook();
             VR.VRSettings.Track();
             List<MonoBehaviour> all = Behaviours();
