@@ -50,7 +50,12 @@ public class LORDATO : MonoBehaviour {
         if (deepLinkExplore != null) {
             int id = int.Parse(deepLinkExplore["id"]);
             Debug.Log("explore post: " + id);
-            FindObjectOfType<localAPI>().BuildViewByID(id);
+            vrView post = System.Array.Find(Resources.FindObjectsOfTypeAll<vrView>(), view => view.id == id);
+            if (post != null && post.isLocked()) {
+                Debug.Log("locked");
+            } else {
+                FindObjectOfType<localAPI>().BuildViewByID(id);
+            }
             deepLinkExplore = null;
         }
     }

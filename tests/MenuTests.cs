@@ -55,15 +55,18 @@ namespace Tests
             Assert.Equal("view_sphere", PlayerProcess.Value(output, "localAPI localAPI.currentView"));
         }
 
-        [Fact]
-        public void DeepLinkOpensThePostsViewOnce()
+        [Theory]
+        [InlineData("2", "%7B%22id%22%3A2%2C%22meta%22%3A%7B%22tags%22%3A%5B%22a%22%5D%7D%7D", "2")]
+        [InlineData("3", "%7B%22id%22%3A3%7D", "1")]
+        public void DeepLinkOpensThePostsViewOnceUnlessItIsLocked(string post, string json, string shown)
         {
-            string link = DeepLinkPrefix + "%7B%22id%22%3A2%2C%22meta%22%3A%7B%22tags%22%3A%5B%22a%22%5D%7D%7D";
+            string link = DeepLinkPrefix + json;
             string output = PlayerProcess.Run("menu", "frames 2\nsend 2D_UI/FullscreenMessage/ok OnClick\n"
                 + "deeplink " + link + "\nframes 1\ndeeplink " + link + "\nseconds 6\nprint localAPI localAPI.currentView.id");
             Assert.Contains("[log] same hash", output);
-            Assert.Equal("2", PlayerProcess.Value(output, "localAPI localAPI.currentView.id"));
-            Assert.Single(Regex.Matches(output, "explore post: 2"));
+            Assert.Equal(shown, PlayerProcess.Value(output, "localAPI localAPI.currentView.id"));
+            Assert.Single(Regex.Matches(output, "explore post: " + post));
+            Assert.Equal(post != shown, output.Contains("[log] locked"));
         }
 
         [Fact]
