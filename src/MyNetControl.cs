@@ -258,6 +258,9 @@ public class MyNetControl : MonoBehaviour{
                     userPresent = true;
 					VRButtonController.Active = true;
 					break;
+				case "FadeIn":
+					BlackFade.FadeToBlack(false);
+					break;
 			}
 			}
 			else if(cmd1=="ALIGN") {
@@ -267,6 +270,9 @@ public class MyNetControl : MonoBehaviour{
 				setRotation = true;
 				setRotationValue = value;
 				rotationTimer = 0;
+			}
+			else if(cmd1=="CREATE") {
+				FindObjectOfType<localAPI>().BuildViewByName(cmd2);
 			}
 		}
 	}

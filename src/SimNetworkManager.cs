@@ -108,6 +108,7 @@ public class SimNetworkManager : NetworkDiscovery {
 
 	public void StartServer()
 	{
+		broadcastData = bData + ":" + NetworkManager.singleton.networkPort + ":" + SystemInfo.deviceName;
 		Debug.Log("StartHost: " + broadcastData);
 		Initialize();
 		NetworkManager.singleton.StartServer();

@@ -105,7 +105,11 @@ namespace Tests
         public void ServerToggleStartsHostingAndIsRemembered()
         {
             string data = PlayerProcess.NewData();
-            string first = PlayerProcess.Run("menu", "frames 2\nsend 2D_UI/serverToggle OnClick\nframes 2\nprint SimNetworkManager(Clone) SimNetworkManager.running", data);
+            PlayerProcess menu = PlayerProcess.Start("menu", data).Send("frames 2\nsend 2D_UI/serverToggle OnClick\nframes 2\nprint SimNetworkManager(Clone) SimNetworkManager.running\nseconds 5");
+            Assert.True(menu.WaitFor("StartHost"), menu.Output);
+            string list = PlayerProcess.Run("viewer", "frames 1\nsend refresh OnClick\nseconds 2\ntree vrServerListRoot");
+            string first = menu.Finish();
+            Assert.Contains("  127.0.0.1 ", list);
             Assert.Equal("True", PlayerProcess.Value(first, "SimNetworkManager(Clone) SimNetworkManager.running"));
             string second = PlayerProcess.Run("menu", "frames 2\nprint 2D_UI/serverToggle UIButton.defaultColor\nsend 2D_UI/serverToggle OnClick\nframes 1", data);
             Assert.Equal("RGBA(0.000, 1.000, 0.000, 1.000)", PlayerProcess.Value(second, "2D_UI/serverToggle UIButton.defaultColor"));

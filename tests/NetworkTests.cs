@@ -26,9 +26,9 @@ namespace Tests
         [Fact]
         public void ViewerJoinsFollowsTheHostAndLeavesForGood()
         {
-            PlayerProcess host = PlayerProcess.Start("host").Send("seconds 6\nprint clientHead_other");
+            PlayerProcess host = PlayerProcess.Start("host").Send("look 10 30\nseconds 6\nprint clientHead_other");
             Assert.True(host.WaitFor("StartHost"), host.Output);
-            PlayerProcess viewer = PlayerProcess.Start("viewer").Send(Join);
+            PlayerProcess viewer = PlayerProcess.Start("viewer").Send(Join + "seconds 1\nprint clientHead_me myNet.headVec\nprint localAPI localAPI.currentView\n");
             Assert.True(host.WaitFor("clientHead_other active=True"), host.Output + viewer.Output);
             host.Send("call clientHead_other myNet.RpcDoOnClient ALIGN:90\nseconds 4");
             viewer.Send("seconds 2\nprint API\ncall network MyNetControl.Disconnect\nseconds 1\n"
@@ -37,6 +37,8 @@ namespace Tests
             host.Finish();
             Assert.Contains("  127.0.0.1 ", output);
             Assert.Contains("clientHead_me active=True", output);
+            Assert.Equal("(0.06349, 0.19445, -0.01701, 0.97871)", PlayerProcess.Value(output, "clientHead_me myNet.headVec"));
+            Assert.Equal("view_sphere", PlayerProcess.Value(output, "localAPI localAPI.currentView"));
             Assert.Contains("networkMenue active=True inHierarchy=True layer=0 position=(0.0, -1000.0, 0.0) localPosition=(0.0, 0.0, 0.0) euler=(0.0, 0.0, 0.0) scale=(0.0, 0.0, 0.0)", output);
             Assert.Contains("API active=True inHierarchy=True layer=0 position=(0.0, 0.0, 0.0) localPosition=(0.0, 0.0, 0.0) euler=(0.0, 90.0, 0.0)", output);
             Assert.Contains("no need for action, because manuell disconnect", output);
