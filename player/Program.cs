@@ -226,7 +226,7 @@ namespace Player
             throw new PlayerException(owner.GetType().Name + " has no " + name);
         }
 
-        /// <summary>Text to a value: numbers, true/false, enum names, "x,y,z" vectors, @PATH or @PATH:Component.</summary>
+        /// <summary>Text to a value: numbers, true/false, enum names, "x,y,z" and "x,y" vectors, @PATH or @PATH:Component.</summary>
         static object Value(string text, Type type)
         {
             if (text.StartsWith("@"))
@@ -243,15 +243,22 @@ namespace Player
                 if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) return text.Contains('.') ? (object)f : (int)f;
                 return text;
             }
-            if (type == typeof(string)) return text;
-            if (type == typeof(bool)) return bool.Parse(text);
-            if (type.IsEnum) return Enum.Parse(type, text, true);
-            if (type == typeof(Vector3))
+            try
             {
-                float[] v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-                return new Vector3(v[0], v[1], v[2]);
+                if (type == typeof(string)) return text;
+                if (type == typeof(bool)) return bool.Parse(text);
+                if (type.IsEnum) return Enum.Parse(type, text, true);
+                if (type == typeof(Vector3) || type == typeof(Vector2))
+                {
+                    float[] v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                    return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v[2]);
+                }
+                return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             }
-            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is OverflowException || e is IndexOutOfRangeException)
+            {
+                throw new PlayerException("'" + text + "' is no " + type.Name);
+            }
         }
 
         static void Print(string[] a)

@@ -274,9 +274,11 @@ namespace Player
             GameObject sphere = Obj("view_sphere");
             GameObject stereo = Obj("view_stereo");
             GameObject cube = Obj("view_cube");
+            GameObject openCube = Obj("view_openCube");
             vrView sphereView = Add<vrView>(sphere, v => { v.id = 1; v.isMaster = true; v.path = "sphere.jpg"; v.stereo = false; v.convergence = 1; });
             vrView stereoView = Add<vrView>(stereo, v => { v.id = 2; v.path = "stereo.jpg"; v.stereo = true; v.convergence = 1; });
             vrView cubeView = Add<vrView>(cube, v => { v.id = 3; v.cube = true; v.path = StreamingUrl("cube") + "/"; v.convergence = 1; v.useLighting = true; v.key = "view_cube"; });
+            vrView openCubeView = Add<vrView>(openCube, v => { v.id = 4; v.cube = true; v.path = StreamingUrl("cube") + "/"; v.convergence = 1; });
             GameObject goStereo = GazeButton("goStereo", sphere, stereoView, -3.5f, 0, 3.5f);
             goStereo.GetComponent<vrGoTo>().addPingPongScale = true;
             goStereo.GetComponent<vrGoTo>().duration = 1;
@@ -284,9 +286,11 @@ namespace Player
             GameObject hint = Obj("lockedHint", goCube, 0, 1, 0);
             Add<UISprite>(hint);
             goCube.GetComponent<vrGoTo>().lockedHint = hint;
+            GazeButton("goOpenCube", sphere, openCubeView, 0, 0, -5);
             Add<FadeOutMember>(Obj("fadeOut", sphere));
             GazeButton("goSphere", stereo, sphereView, 0, 0, -5);
             GazeButton("goSphere", cube, sphereView, 0, 0, -5);
+            GazeButton("goSphere", openCube, sphereView, 0, 0, 5);
 
             GameObject controller = Obj("VRButtonController");
             Add<VRButtonController>(controller);
@@ -332,8 +336,10 @@ namespace Player
             Add<UILabel>(Obj("label", single));
             Add<SingleProgress>(single);
 
-            GameObject menu = Obj("menu");
-            Add<Controller>(Obj("Controller"), c => c.menu = menu);
+            // Outside VR the Controller shows this 2D menu, away from the panorama; its button goes back into the headset.
+            GameObject menu = Inactive(Obj("menu", null, 0, -1000, 0));
+            Controller vrController = Add<Controller>(Obj("Controller"), c => { c.menu = menu; c.vr = true; });
+            Button(Obj("cardboard", menu), () => vrController.LoadCardboard());
             Add<Light>(Obj("light"));
             Add<LensFlare>(Obj("flare", null, 0, 50, 50));
             Add<ReflectionProbe>(Obj("probe"));
@@ -349,6 +355,7 @@ namespace Player
             GameObject leaves = Obj("leaves", decor, 0, 0, 8);
             Mesh(leaves);
             Add<DisableWhenNotVisible>(leaves);
+            Add<testAll>(leaves);
             GameObject dome = Obj("dome", decor, 0, 20, 0);
             Mesh(dome, new Material(unlitBG), new Material(unlitBG));
             Add<SetRenderQ>(dome, q => { q.renderQueue = 3000; q.index_1_override = 3100; });
@@ -356,6 +363,7 @@ namespace Player
             GameObject vrOnly = Obj("vrOnly", decor, 0, 5, 0);
             Mesh(vrOnly);
             Box(vrOnly);
+            Add<VRButton>(vrOnly);
             Add<vrModeSwitch>(vrOnly, v => v.vrActive = true);
             GameObject monoOnly = Obj("monoOnly", decor, 0, -5, 0);
             Mesh(monoOnly);
@@ -383,7 +391,9 @@ namespace Player
             GameObject go = Obj(name, view, x, y, z);
             Add<UISprite>(go);
             Box(go, 1, 1, 0.1f);
-            Add<VRButton>(go);
+            GameObject hover = Obj("hover", go);
+            Add<TweenScale>(hover, t => { t.from = Vector3.one; t.to = Vector3.one * 1.2f; t.duration = 0.2f; t.enabled = false; });
+            Add<VRButton>(go, b => b.hoverObject = hover);
             Add<vrGoTo>(go, g => g.connectedVRview = target);
             return go;
         }

@@ -28,6 +28,27 @@ namespace Tests
         }
 
         [Fact]
+        public void TapOnAGoButtonChangesTheView()
+        {
+            string output = PlayerProcess.Run("vr", "frames 2\nseconds 1\nlook 0 -45\nframes 1\ncall VRButtonController VRButtonController.ClickButton oops\n"
+                + "call VRButtonController VRButtonController.ClickButton 540,960\nlook 0 90\nseconds 2\nprint localAPI localAPI.currentView");
+            Assert.Contains("[player] 'oops' is no Vector2", output);
+            Assert.Contains("VRButtonController VRButtonController.ClickButton -> True", output);
+            Assert.Equal("view_stereo", PlayerProcess.Value(output, "localAPI localAPI.currentView"));
+        }
+
+        [Fact]
+        public void GazingIntoTheOpenCubeBuildsItsTwelveFaces()
+        {
+            string output = PlayerProcess.Run("vr", "frames 2\nlook 0 180\nseconds 3\nprint localAPI localAPI.currentView\n"
+                + "print view_openCube vrView.cubeTextures.Count\nprint cubeSphere/left/12 MeshRenderer.material.mainTexture.width");
+            Assert.Equal("view_openCube", PlayerProcess.Value(output, "localAPI localAPI.currentView"));
+            Assert.Equal("12", PlayerProcess.Value(output, "view_openCube vrView.cubeTextures.Count"));
+            Assert.Equal("16", PlayerProcess.Value(output, "cubeSphere/left/12 MeshRenderer.material.mainTexture.width"));
+            Assert.DoesNotContain("[error]", output);
+        }
+
+        [Fact]
         public void LockedViewShowsItsHintInstead()
         {
             string output = PlayerProcess.Run("vr", "frames 2\nprint view_sphere/goCube/lockedHint\nlook 0 45\nseconds 1.5\n"
