@@ -286,7 +286,7 @@ namespace Player
             GameObject hint = Obj("lockedHint", goCube, 0, 1, 0);
             Add<UISprite>(hint);
             goCube.GetComponent<vrGoTo>().lockedHint = hint;
-            GazeButton("goOpenCube", sphere, openCubeView, 0, 0, -5);
+            GazeButton("goOpenCube", sphere, openCubeView, 3.5f, 0, -3.5f);
             Add<FadeOutMember>(Obj("fadeOut", sphere));
             GazeButton("goSphere", stereo, sphereView, 0, 0, -5);
             GazeButton("goSphere", cube, sphereView, 0, 0, -5);

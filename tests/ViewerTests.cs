@@ -40,7 +40,7 @@ namespace Tests
         [Fact]
         public void GazingIntoTheOpenCubeBuildsItsTwelveFaces()
         {
-            string output = PlayerProcess.Run("vr", "frames 2\nlook 0 180\nseconds 3\nprint localAPI localAPI.currentView\n"
+            string output = PlayerProcess.Run("vr", "frames 2\nlook 0 135\nseconds 3\nprint localAPI localAPI.currentView\n"
                 + "print view_openCube vrView.cubeTextures.Count\nprint cubeSphere/left/12 MeshRenderer.material.mainTexture.width");
             Assert.Equal("view_openCube", PlayerProcess.Value(output, "localAPI localAPI.currentView"));
             Assert.Equal("12", PlayerProcess.Value(output, "view_openCube vrView.cubeTextures.Count"));
