@@ -176,7 +176,7 @@ public class MenuSystem : MonoBehaviour {
                 lastPosition = Input.GetTouch(0).position;
             }
 
-            if (Input.GetTouch(0).phase == TouchPhase.Ended) {
+            if (Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(0).phase == TouchPhase.Canceled) {
                 touchEnd = true;
             }
 
@@ -193,8 +193,8 @@ public class MenuSystem : MonoBehaviour {
             touchStart = false;
         }
 
-        // On release, a touch that never became a full swipe snaps the panel back; all per-touch
-        // state is then cleared for the next gesture.
+        // On release or cancel, a touch that never became a full swipe snaps the panel back; all
+        // per-touch state is then cleared for the next gesture.
         if (touchEnd) {
 
             if (!swiping && !supressSwipe) {
@@ -563,8 +563,10 @@ public class MenuSystem : MonoBehaviour {
     public void updatePanels() {
         panels.Clear();
         ShowStatusMessage("Update Pages",0);
-        foreach (Transform t in this.bubbleRoot.transform) {
-            Destroy(t.gameObject);
+        if (bubbleRoot) {
+            foreach (Transform t in this.bubbleRoot.transform) {
+                Destroy(t.gameObject);
+            }
         }
 
         // All panel components are found once and cached, including inactive ones found on the

@@ -22,15 +22,18 @@ namespace Tests
             Assert.Equal("RGBA(1.000, 1.000, 1.000, 1.000)", PlayerProcess.Value(output, "2D_UI/bubbleRoot/bubble0 UISprite.color"));
         }
 
-        [Fact]
-        public void ShortDragSnapsBack()
+        [Theory]
+        [InlineData("Ended")]
+        [InlineData("Canceled")]
+        public void ShortDragSnapsBack(string phase)
         {
             string output = PlayerProcess.Run("menu", "frames 30\ntouch Began 900 1000\nframes 1\ntouch Moved 700 1000\nframes 1\n"
-                + "print panels/panel_Gallery\ntouch Ended 700 1000\nframes 1\nseconds 1\n"
+                + "print panels/panel_Gallery\ntouch " + phase + " 700 1000\nframes 1\nseconds 1\n"
                 + "print 2D_UI MenuSystem.currentPanel\nprint panels/panel_Gallery");
             Assert.Contains("panel_Gallery active=True inHierarchy=True layer=0 position=(-200.0", output);
             Assert.Equal("panel_Gallery", PlayerProcess.Value(output, "2D_UI MenuSystem.currentPanel"));
             Assert.Contains("panel_Gallery active=True inHierarchy=True layer=0 position=(0.0", output);
+            Assert.DoesNotContain("[error]", output);
         }
 
         [Fact]
