@@ -77,9 +77,9 @@ public class PinchZoom : MonoBehaviour {
 			if(textureMode) {
 				float scal = (scaler.transform.localScale.x - (deltaMagnitudeDiff*0.01f));
 
-				// Scale is clamped with the same fovMin and fovMax bounds used for degrees, so
-				// scale stays between 50 and 100 by default.
-				scal = Mathf.Clamp(scal, fovMin, fovMax);
+				// Scale is clamped to the zoom range of the field of view, so scale stays between
+				// 0.5 and 2 by default.
+				scal = Mathf.Clamp(scal, fovMin / fovMax, fovMax / fovMin);
 				scaler.transform.localScale = new Vector3(scal,scal,scal);
 			}
 			else {
