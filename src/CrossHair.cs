@@ -76,7 +76,7 @@ public class CrossHair : MonoBehaviour
     void hitOutCallback(VRButton vrButton)
     {
         if (vrButton.State == VRButtonState.HOVER) timer.fillAmount = 0;
-        // With more than one ray, leaving one target does not clear the crosshair.
+        // While the ray already rests on another button, leaving this one does not clear the crosshair.
         if (!vrbc.singleRay())
         {
             tween.PlayReverse();

@@ -104,7 +104,7 @@ public class VRButton : MonoBehaviour {
 		// The smaller collider becomes the inner (focus) collider and the larger the outer (hover)
 		// ring; with one collider there is no outer one, so every hit counts as inner.
 		Collider[] colliders = GetComponents<Collider>();
-		if(colliders != null){
+		if(colliders != null && colliders.Length > 0){
 			innerCollider = colliders[0];
 			if(colliders.Length > 1){
 				BoxCollider[] colls2 = GetComponents<BoxCollider>();
@@ -195,7 +195,7 @@ public class VRButton : MonoBehaviour {
 	/// mode is on.
 	/// </summary>
 	public void HandleHit(Collider col = null){
-		if(col == outerCollider){
+		if(col != null && col == outerCollider){
 
 			switch(vrButtonState){
 				case VRButtonState.NONE:

@@ -299,6 +299,12 @@ public class VRButtonController : MonoBehaviour, IEnumerable {
 						lastVRButton = null;
 						
 					}
+				}else{
+					// A collider without a button ends the hover as empty space does.
+					if(hitoutCallback != null){
+						hitoutCallback(lastVRButton);
+					}
+					lastVRButton = null;
 				}
 				
 			}
