@@ -83,15 +83,21 @@ public class SphereBuilder : MonoBehaviour {
     public delegate void BuildStartAction();
     public event BuildStartAction BuildingStarted;
 
+    IEnumerator Fader = null;
     public void FadeInA() {
-        StartCoroutine(FadeTo(1));
+        // Stops a running fade so two coroutines never push visibility against each other.
+        if (Fader != null) StopCoroutine(Fader);
+        Fader = FadeTo(1);
+        StartCoroutine(Fader);
         if (fadeOverGrey) {
             FadeGreyIn();
         }
     }
 
     public void FadeOutB() {
-        StartCoroutine(FadeTo(0));
+        if (Fader != null) StopCoroutine(Fader);
+        Fader = FadeTo(0);
+        StartCoroutine(Fader);
         if (fadeOverGrey) {
             FadeGreyOut();
         }
@@ -121,7 +127,7 @@ public class SphereBuilder : MonoBehaviour {
         }
 
         string mat_var = ("_Effect");
-        greyscale = 1.0f;
+        greyscale = value;
         var TEST_mats = allCubeMaterials;
         foreach (Material m in TEST_mats) {
             m.SetFloat(mat_var, value);
@@ -129,7 +135,9 @@ public class SphereBuilder : MonoBehaviour {
     }
 
     public void FadeTex() {
-        StartCoroutine(FadeTo(visibility == 1 ? 0 : 1));
+        if (Fader != null) StopCoroutine(Fader);
+        Fader = FadeTo(visibility == 1 ? 0 : 1);
+        StartCoroutine(Fader);
     }
 
     List<Material> getAll() {
@@ -291,11 +299,11 @@ public class SphereBuilder : MonoBehaviour {
         }
 
         // Textures of an uncached previous view are freed before new ones are added, so
-        // cubeTextures never keeps stale faces in front of the new ones.
+        // its cubeTextures never keeps stale faces and no old texture stays in memory.
         if (lastView != null && !lastView.cacheTextures) {
             Debug.Log("destroy old textures");
-            foreach (Texture2D tex in viewToBuild.cubeTextures) Destroy(tex);
-            viewToBuild.cubeTextures.Clear();
+            foreach (Texture2D tex in lastView.cubeTextures) Destroy(tex);
+            lastView.cubeTextures.Clear();
         }
 
         if (!cubeSphere) {
@@ -395,12 +403,14 @@ public class SphereBuilder : MonoBehaviour {
                     // and shifts later indices.
                     viewToBuild.cubeTextures.Add(_tmpTex);
                 }
+                www.Dispose();
             }
 
             // A failed face keeps whatever texture the renderer already had and building continues
             // with the next face.
             if (_tmpTex == null) {
                 Debug.Log("Texture is null!");
+                localTransparentOverride = false;
                 continue;
             }
 
@@ -431,13 +441,15 @@ public class SphereBuilder : MonoBehaviour {
                 WWW wwwALpha = new WWW(alphaPath);
                 while (!wwwALpha.isDone) yield return null;
                 if (wwwALpha.error != null) Debug.Log(wwwALpha.error);
+                else {
+                    Texture2D alphaTex = wwwALpha.texture;
+                    alphaTex.wrapMode = TextureWrapMode.Clamp;
 
-                Texture2D alphaTex = wwwALpha.texture;
-                alphaTex.wrapMode = TextureWrapMode.Clamp;
+                    tmpRend.material.SetTexture("_AlphaTex", alphaTex);
 
-                tmpRend.material.SetTexture("_AlphaTex", alphaTex);
-
-                viewToBuild.cubeTextures.Add(alphaTex);
+                    viewToBuild.cubeTextures.Add(alphaTex);
+                }
+                wwwALpha.Dispose();
             }
             else {
                 tmpRend.material.shader =  (UnlitBG == null) ? sphereMaster.UnlitBG :  UnlitBG;
@@ -571,6 +583,7 @@ public class SphereBuilder : MonoBehaviour {
         }
 
         sphereTex = www.texture;
+        www.Dispose();
         sphereTex.wrapMode = TextureWrapMode.Clamp;
 
         sphereSphere.transform.localScale = Vector3.one * Mathf.Clamp(view.convergence, 0.5f, 50);
