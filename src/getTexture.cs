@@ -54,6 +54,7 @@ public class getTexture : MonoBehaviour {
         tex.Apply();
         	// The full screen is sent to the host as base64 PNG.
         	Application.ExternalCall("UpdateThumbnail", Convert.ToBase64String(tex.EncodeToPNG()));
+        Destroy(tex);
     }
 
     IEnumerator downloadingImage(string url){
@@ -66,8 +67,16 @@ public class getTexture : MonoBehaviour {
             bar.text =(www.progress*100).ToString("N0")+"%";
             yield return null;
         }
-		sphere.GetComponent<Renderer>().material.mainTexture = www.texture;
-        Application.ExternalCall("TextureLoaded");
+        // A failed download keeps the shown texture and is not reported as loaded.
+        if (www.error != null) {
+            Debug.Log(www.error);
+        } else {
+            // The previous texture is destroyed so repeated loads do not pile up in memory.
+            if (sphere.GetComponent<Renderer>().material.mainTexture) Destroy(sphere.GetComponent<Renderer>().material.mainTexture);
+            sphere.GetComponent<Renderer>().material.mainTexture = www.texture;
+            Application.ExternalCall("TextureLoaded");
+        }
+        www.Dispose();
         loading.PlayReverse();
     }
 }

@@ -96,6 +96,7 @@ public class UpdateLog : MonoBehaviour {
                 Debug.Log("found Log");
                 StreamReader reader = new StreamReader(localpath);
                 string txt = reader.ReadToEnd();
+                reader.Close();
                 WriteLog(txt);
             }
             else

@@ -140,6 +140,7 @@ public class vrView : MonoBehaviour {
 				cubeTextures.Add(tempTexture);
 				tempTexture.wrapMode = TextureWrapMode.Clamp;
 			}
+			www.Dispose();
 		}
 		cachingReady = true;
 	}

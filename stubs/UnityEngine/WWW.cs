@@ -6,10 +6,10 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-        readonly Task<byte[]> load;
+        Task<byte[]> load;
         Texture2D decoded;
 
         public WWW(string url)
@@ -68,6 +68,13 @@ namespace UnityEngine
         }
 
         public Texture2D textureNonReadable { get { return decoded ?? (decoded = texture); } }
+
+        /// <summary>Lets go of the loaded data; textures taken from it before stay valid.</summary>
+        public void Dispose()
+        {
+            load = Task.FromException<byte[]>(new ObjectDisposedException("WWW"));
+            decoded = null;
+        }
 
         public static string UnEscapeURL(string s)
         {
