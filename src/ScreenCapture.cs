@@ -30,16 +30,15 @@ public class ScreenCapture : MonoBehaviour
 	}
 
 	public void SaveScreenshot(){
-		// The name is hour, minute and second joined without padding, so names can repeat and an
-		// earlier file is overwritten.
+		// The name is the date and time down to the second, so only captures within the same
+		// second share a file.
 		string pathString = string.Empty + 
 			Application.persistentDataPath + 
 			"/" + 
-			DateTime.Now.Hour + 
-			DateTime.Now.Minute + 
-			DateTime.Now.Second + 
+			DateTime.Now.ToString("yyyyMMdd_HHmmss") + 
 			".png";
 		print ("save to: " + pathString);
+		bool[] wasActive = Array.ConvertAll(ObjectsToHide, objectToHide => objectToHide.activeSelf);
 		if (ObjectsToHide.Length > 0) {
 			foreach(GameObject objectToHide in ObjectsToHide){
 				objectToHide.SetActive(false);
@@ -54,13 +53,14 @@ public class ScreenCapture : MonoBehaviour
 		byte[] pngShot = screenshotImage.EncodeToPNG();
 		
 		File.WriteAllBytes (pathString, pngShot);
+		Destroy(screenshotImage);
 		
 		if (root)
 			root.SetActive (true);
 
-		// Objects are reactivated even if they were inactive before the capture.
+		// Each object gets back the active state it had before the capture.
 		foreach(GameObject objectToHide in ObjectsToHide){
-			objectToHide.SetActive(true);
+			objectToHide.SetActive(wasActive[Array.IndexOf(ObjectsToHide, objectToHide)]);
 		}
 	}
 	
@@ -70,12 +70,13 @@ public class ScreenCapture : MonoBehaviour
 		rt.antiAliasing = 8;
 		rt.anisoLevel = 16;
 		Texture2D screenShot = new Texture2D(width, height, TextureFormat.ARGB32, false );
-		// The camera renders into rt once, then gets its screen target back.
+		// The camera renders into rt once, then gets its screen target and field of view back.
+		float fieldOfView = camToCapture.fieldOfView;
 		camToCapture.targetTexture = rt;
 		camToCapture.Render ();
 		
 		camToCapture.targetTexture = null;
-		camToCapture.fieldOfView = 80;
+		camToCapture.fieldOfView = fieldOfView;
 		
 		// ReadPixels reads from the active render texture, so rt must be active here and released
 		// afterwards.
