@@ -75,8 +75,8 @@ public class ResetToZero : MonoBehaviour {
 				this.transform.localScale = Vector3.zero;
 			}
 			if (setStartXRot) {
-				// Tilts by a fixed 20 degrees about Vector3.left; the xRot field is not read here.
-				this.transform.Rotate(Vector3.left,20.0f);
+				// Tilts by xRot degrees about Vector3.left.
+				this.transform.Rotate(Vector3.left,xRot);
 			}
 			if (setAlphaToZero) {
 				this.GetComponent<UIWidget>().alpha = 0f;	

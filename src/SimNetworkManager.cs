@@ -199,7 +199,7 @@ public class SimNetworkManager : NetworkDiscovery {
 			}
 			else
 			{
-				Debug.Log(NetworkManager.singleton + " client: " + NetworkManager.singleton.client + ":(");
+				Debug.Log(NetworkManager.singleton + " client: " + (NetworkManager.singleton != null ? NetworkManager.singleton.client : null) + ":(");
 			}
 		}
 	}
