@@ -28,6 +28,15 @@ namespace Tests
         }
 
         [Fact]
+        public void HitWithoutAColliderFocusesAndClicks()
+        {
+            string output = PlayerProcess.Run("vr", "frames 2\nlook 0 90\nframes 2\ncall view_sphere/goStereo VRButton.HandleHit\nframes 1\n"
+                + "print view_sphere/goStereo VRButton.vrButtonState\nseconds 1.5\nprint localAPI localAPI.currentView");
+            Assert.Equal("FOCUS", PlayerProcess.Value(output, "view_sphere/goStereo VRButton.vrButtonState"));
+            Assert.Equal("view_stereo", PlayerProcess.Value(output, "localAPI localAPI.currentView"));
+        }
+
+        [Fact]
         public void TapOnAGoButtonChangesTheView()
         {
             string output = PlayerProcess.Run("vr", "frames 2\nseconds 1\nlook 0 -45\nframes 1\ncall VRButtonController VRButtonController.ClickButton oops\n"
@@ -46,6 +55,24 @@ namespace Tests
             Assert.Equal("12", PlayerProcess.Value(output, "view_openCube vrView.cubeTextures.Count"));
             Assert.Equal("16", PlayerProcess.Value(output, "cubeSphere/left/12 MeshRenderer.material.mainTexture.width"));
             Assert.DoesNotContain("[error]", output);
+        }
+
+        [Fact]
+        public void ANewFadeStopsTheRunningOneAndGreyFadesFromItsSetValue()
+        {
+            string output = PlayerProcess.Run("vr", "frames 2\nlook 0 135\nseconds 3\ncall localAPI SphereBuilder.FadeInA\nframes 30\n"
+                + "call localAPI SphereBuilder.FadeOutB\ncall localAPI SphereBuilder.SetGrey 0.5\ncall localAPI SphereBuilder.FadeGreyOut\nframes 15\n"
+                + "print localAPI SphereBuilder.greyscale\nseconds 2\nprint localAPI SphereBuilder.visibility");
+            Assert.StartsWith("0.2", PlayerProcess.Value(output, "localAPI SphereBuilder.greyscale"));
+            Assert.Equal("0", PlayerProcess.Value(output, "localAPI SphereBuilder.visibility"));
+        }
+
+        [Fact]
+        public void PinchScalesTheTextureWithinTheZoomRange()
+        {
+            string output = PlayerProcess.Run("vr", "frames 2\nset \"Main Camera\" PinchZoom.textureMode true\nset \"Main Camera\" PinchZoom.scaler @decor/leaves\n"
+                + "touch Stationary 400 900 Stationary 600 900\nframes 1\ntouch Moved 380 900 Moved 620 900\nframes 1\nprint decor/leaves");
+            Assert.Contains("leaves active=True inHierarchy=True layer=0 position=(0.0, 0.0, 8.0) localPosition=(0.0, 0.0, 8.0) euler=(0.0, 0.0, 0.0) scale=(1.4, 1.4, 1.4)", output);
         }
 
         [Fact]
@@ -98,7 +125,8 @@ namespace Tests
         public void F12WritesAScreenshotOfTheAskedSize()
         {
             PlayerProcess player = PlayerProcess.Start("vr");
-            player.Send("frames 2\nkey F12\nframes 1").Finish();
+            string output = player.Send("frames 2\nset \"Main Camera\" Camera.fieldOfView 60\nkey F12\nframes 1\nprint \"Main Camera\" Camera.fieldOfView").Finish();
+            Assert.Equal("60", PlayerProcess.Value(output, "Main Camera Camera.fieldOfView"));
             string[] shots = Directory.GetFiles(player.Data, "*.png");
             Assert.Single(shots);
             byte[] png = File.ReadAllBytes(shots[0]);
@@ -113,10 +141,12 @@ namespace Tests
             PlayerProcess player = PlayerProcess.Start("web");
             string url = new System.Uri(Path.Combine(player.Data, "StreamingAssets", "sphere.jpg")).AbsoluteUri;
             string output = player.Send("frames 1\ncall getTexture getTexture.changeTexture " + url + "\nframes 5\n"
+                + "call getTexture getTexture.changeTexture " + url.Replace("sphere.jpg", "missing.jpg") + "\nframes 5\n"
                 + "print left MeshRenderer.material.mainTexture.width\ncall getTexture getTexture.requestThumbnail\nframes 2").Finish();
             Assert.Contains("[ExternalCall] VRPlayerReady()", output);
+            // The failed second load keeps the first texture and is not reported as loaded.
             Assert.Equal("16", PlayerProcess.Value(output, "left MeshRenderer.material.mainTexture.width"));
-            Assert.Contains("[ExternalCall] TextureLoaded()", output);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, @"\[ExternalCall\] TextureLoaded\(\)"));
             Assert.Contains("[ExternalCall] UpdateThumbnail(iVBORw0KGgo", output);
         }
     }
