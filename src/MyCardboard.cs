@@ -162,7 +162,7 @@ public class MyCardboard : MonoBehaviour
         //assign a new "viewer"
         if (!vrCamera && API.cardboardEdition)
         {
-            vrCamera = Instantiate(cardboardPrefab) as GameObject;
+            vrCamera = Instantiate(cardboardPrefab);
             vrCamera.transform.parent = transform;
             vrCamera.transform.localPosition = Vector3.zero;
         }

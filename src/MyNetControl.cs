@@ -180,9 +180,9 @@ public class MyNetControl : MonoBehaviour{
 					vrServerList.Add(temp);
 					// Each entry is named by its address, which clickServer matches against the
 					// clicked collider's name.
-					GameObject newVrServer = NGUITools.AddChild(vrServerListRoot, master) as GameObject;
+					GameObject newVrServer = NGUITools.AddChild(vrServerListRoot, master);
 					newVrServer.name = temp.adress;
-					NGUITools.SetActive(newVrServer.gameObject,true);
+					NGUITools.SetActive(newVrServer,true);
 					newVrServer.transform.GetComponentInChildren<UILabel>().text = newVrServer.name+"\n"+datas[2];
 					vrServerListRoot.GetComponent<UIGrid>().Reposition();
 				}

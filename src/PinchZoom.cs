@@ -24,7 +24,7 @@ public class PinchZoom : MonoBehaviour {
 
 	public void fovTo(string name) {
 		int targetFov = int.Parse(name);
-		StartCoroutine(FovChange((int)targetFov));
+		StartCoroutine(FovChange(targetFov));
 	}
 
 	IEnumerator FovChange(int targetFov) {

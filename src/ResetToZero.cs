@@ -58,7 +58,7 @@ public class ResetToZero : MonoBehaviour {
 			// Runs after copyTransform and overrides the copied position with the offset, e.g.
 			// offsetX 5, offsetY -3 gives local (5, -3, 0).
 			if (resetPositionToZero) {
-				this.transform.localPosition = new Vector3((float)this.offsetX, (float)this.offsetY, 0f);
+				this.transform.localPosition = new Vector3(this.offsetX, this.offsetY, 0f);
 			}
 			if (resetRotationToZero) {
 				this.transform.localEulerAngles = Vector3.zero;

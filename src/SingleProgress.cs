@@ -13,8 +13,8 @@ public class SingleProgress : MonoBehaviour {
 		tween = this.GetComponent<UITweener>();
 		StaticTools.resetTween(tween);
 		// SphereBuilder.sphereMaster must exist before this Awake runs.
-		SphereBuilder.sphereMaster.BuildingStarted += new SphereBuilder.BuildStartAction(BuildingStarted);
-		SphereBuilder.sphereMaster.BuildingEnded += new SphereBuilder.BuildEndAction(BuildingEnded);
+		SphereBuilder.sphereMaster.BuildingStarted += BuildingStarted;
+		SphereBuilder.sphereMaster.BuildingEnded += BuildingEnded;
 	}
 
 	// Use this for initialization
@@ -25,8 +25,8 @@ public class SingleProgress : MonoBehaviour {
 	void OnDestroy(){
 		// Removing a new delegate works because delegates for the same method and target compare
 		// equal.
-		SphereBuilder.sphereMaster.BuildingStarted -= new SphereBuilder.BuildStartAction(BuildingStarted);
-		SphereBuilder.sphereMaster.BuildingEnded -= new SphereBuilder.BuildEndAction(BuildingEnded);
+		SphereBuilder.sphereMaster.BuildingStarted -= BuildingStarted;
+		SphereBuilder.sphereMaster.BuildingEnded -= BuildingEnded;
 	}
 
 	void OnEnable(){

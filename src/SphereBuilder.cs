@@ -126,7 +126,7 @@ public class SphereBuilder : MonoBehaviour {
             return;
         }
 
-        string mat_var = ("_Effect");
+        string mat_var = "_Effect";
         greyscale = value;
         var TEST_mats = allCubeMaterials;
         foreach (Material m in TEST_mats) {
@@ -197,7 +197,7 @@ public class SphereBuilder : MonoBehaviour {
             yield break;
         }
 
-        string mat_var = ("_Effect");
+        string mat_var = "_Effect";
 
         float timeTriggerPerc = 0;
 
@@ -627,7 +627,7 @@ public class SphereBuilder : MonoBehaviour {
             Material tmpMat = sphereSphere.GetComponent<MeshRenderer>().sharedMaterial;
             tmpMat.mainTexture = sphereTex;
 
-            tmpMat.shader = (sphereMaster.UnlitBG);
+            tmpMat.shader = sphereMaster.UnlitBG;
 
             if (renderOrder > 0) {
                 Debug.Log("set rendeQ to " + renderOrder);

@@ -26,7 +26,7 @@ public class TouchLook : MonoBehaviour {
 		if(GameObject.Find("rotator"))
 			rotator = GameObject.Find("rotator").gameObject;
 		else {
-			rotator = (GameObject)Instantiate(new GameObject());
+			rotator = Instantiate(new GameObject());
 			rotator.name = "rotator";
 		}
 		api = FindObjectOfType<API>();

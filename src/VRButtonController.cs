@@ -130,7 +130,7 @@ public class VRButtonController : MonoBehaviour, IEnumerable {
 		VRButton[] allObjects = Resources.FindObjectsOfTypeAll<VRButton>();
 		foreach(VRButton go in allObjects){
 			RegisterVRButton(go);
-			(go).ClickCallback = ButtonClickCallback;
+			go.ClickCallback = ButtonClickCallback;
 		}
 	}
 	
@@ -290,7 +290,7 @@ public class VRButtonController : MonoBehaviour, IEnumerable {
 					Transform curTrans = currentVRButton.gameObject.transform;
 					if(currentVRButton.transform.IsChildOf(lastVRButton.gameObject.transform)){
 						// don't hit out, its part of the setup :)
-						Debug.Log("supress hitOut on: " + currentVRButton.gameObject.name + " because current button(" + (currentVRButton.transform).name + ") is a child");
+						Debug.Log("supress hitOut on: " + currentVRButton.gameObject.name + " because current button(" + currentVRButton.transform.name + ") is a child");
 					}
 					else{
 						if(hitoutCallback != null){

@@ -129,7 +129,7 @@ public class vrView : MonoBehaviour {
 		// Fetches paths 0 to 11 in order; a failed download is logged and skipped, so the list can
 		// hold fewer than 12 textures yet still ends with cachingReady true.
 		for(int i=1;i<13;i++) {
-			WWW www = new WWW((string)paths[i-1]);
+			WWW www = new WWW(paths[i-1]);
 			while(!www.isDone) {
 				yield return null;
 			}
