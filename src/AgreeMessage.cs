@@ -8,7 +8,7 @@ public class AgreeMessage : MonoBehaviour {
 	{
 		// Prompt shows until the key holds a positive value; default 0 means not yet agreed.
 		int agree = PlayerPrefs.GetInt(key, 0);
-		NGUITools.SetActive(gameObject, (agree > 0) ? false : true);
+		NGUITools.SetActive(gameObject, agree <= 0);
 	}
 
 	void Start () 

@@ -44,7 +44,7 @@ public class MyCardboard : MonoBehaviour
         else
         {
             // The notice shows unless "dontShowAgain" was saved as 1.
-            bool state = (PlayerPrefs.GetInt("dontShowAgain") == 1) ? false : true;
+            bool state = PlayerPrefs.GetInt("dontShowAgain") != 1;
             NGUITools.SetActive(FullscreenMessage, state);
             if (state == false) okFullscreenMessage();
         }

@@ -116,7 +116,7 @@ public class VRButtonNguiBehavior : MonoBehaviour {
 
 			// DisableAfterReverse marks a toggle: a click closes an open target and opens a closed
 			// one, but in VR a hover-only button cannot open it by click.
-			bool continuesTween = upt.disableWhenFinished == AnimationOrTween.DisableCondition.DisableAfterReverse? true : false;
+			bool continuesTween = upt.disableWhenFinished == AnimationOrTween.DisableCondition.DisableAfterReverse;
 			// if continuesTween, we want to click and not hit
 			// if its started playing, stop playing
 			if(continuesTween){

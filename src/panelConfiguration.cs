@@ -146,7 +146,7 @@ public class panelConfiguration : MonoBehaviour
 
     public void OpenMenu()
     {
-        ShowMenue(onAir ? false : true);
+        ShowMenue(!onAir);
     }
 
     public void ShowMenue(bool show = true)
@@ -206,7 +206,7 @@ public class panelConfiguration : MonoBehaviour
                     StaticTools.DeleteFolderContent(imagepath);
                 }
                 
-                PlayerPrefs.SetInt("offline_" + galleryName, state==true ? 1 : 0);
+                PlayerPrefs.SetInt("offline_" + galleryName, state ? 1 : 0);
                 PlayerPrefs.Save();
             }
         }

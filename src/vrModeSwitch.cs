@@ -36,20 +36,20 @@ public class vrModeSwitch : MonoBehaviour {
 			if(DontAutoSetActive && vrActive){
 				Debug.Log(gameObject.name + " is triggered from something else to be active, ignore it");
 			}else if(rend){
-				rend.enabled = vrActive?true:false;
+				rend.enabled = vrActive;
 			}
 			if(DeactivateGameobject){
-				gameObject.SetActive(vrActive?true:false);
+				gameObject.SetActive(vrActive);
 			}
 		}else{
 			if(LandScapeOnly){
-				gameObject.SetActive(API.isLandscape?true:false);
+				gameObject.SetActive(API.isLandscape);
 			}else{
 				if(rend){
-					rend.enabled = vrActive?false:true;
+					rend.enabled = !vrActive;
 				}
 				if(DeactivateGameobject){
-					gameObject.SetActive(vrActive?false:true);
+					gameObject.SetActive(!vrActive);
 				}
 				
 			}
