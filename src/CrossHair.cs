@@ -134,7 +134,7 @@ public class CrossHair : MonoBehaviour
                 Instance.lookAt.transform.localScale = Vector3.one;
                 // Divides by the button's x scale so the offset is the same for buttons of any
                 // size.
-                Instance.lookAt.transform.GetChild(0).localPosition = new Vector3(0, 0, 50f * centerDistance * 1 / Instance.current.transform.localScale.x);
+                Instance.lookAt.transform.GetChild(0).localPosition = new Vector3(0, 0, 50f * centerDistance / Instance.current.transform.localScale.x);
             }
         }
     }

@@ -466,7 +466,7 @@ public class MenuSystem : MonoBehaviour {
         // The outgoing panel leaves toward from while the incoming one enters from to, the
         // opposite side, both 1080 units off-centre.
         Vector3 from = new Vector3(-val * 1080, y, 0);
-        Vector3 mid = new Vector3(0 + 0, y, 0);
+        Vector3 mid = new Vector3(0, y, 0);
         Vector3 to = new Vector3(val * 1080, y, 0);
         Vector3 lastStart = new Vector3(MenuSystem.currentPanel.transform.localPosition.x, 0, 0);
 
@@ -709,9 +709,7 @@ public class MenuSystem : MonoBehaviour {
     /// </summary>
     public void tip() {
 
-        float tempTime = Time.time;
-
-        if (tempTime - tipTime < .3f) {
+        if (Time.time - tipTime < .3f) {
 
             tipCount += 1;
             if (tipCount > 3) {
@@ -730,7 +728,7 @@ public class MenuSystem : MonoBehaviour {
         }
 
 
-        tipTime = tempTime;
+        tipTime = Time.time;
     }
     #endregion
 }

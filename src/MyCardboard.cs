@@ -183,9 +183,8 @@ public class MyCardboard : MonoBehaviour
         }
 
         this.enabled = true;
-        localAPI tmpApi = FindObjectOfType<localAPI>();
         // Loads scene 1 only if no localAPI is present in the current scenes.
-        if (tmpApi == null)
+        if (FindObjectOfType<localAPI>() == null)
         {
             SceneManager.LoadScene(1);
         }

@@ -32,8 +32,7 @@ public class ScreenCapture : MonoBehaviour
 	public void SaveScreenshot(){
 		// The name is the date and time down to the second, so only captures within the same
 		// second share a file.
-		string pathString = string.Empty + 
-			Application.persistentDataPath + 
+		string pathString = Application.persistentDataPath + 
 			"/" + 
 			DateTime.Now.ToString("yyyyMMdd_HHmmss") + 
 			".png";

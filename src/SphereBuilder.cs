@@ -128,8 +128,7 @@ public class SphereBuilder : MonoBehaviour {
 
         string mat_var = "_Effect";
         greyscale = value;
-        var TEST_mats = allCubeMaterials;
-        foreach (Material m in TEST_mats) {
+        foreach (Material m in allCubeMaterials) {
             m.SetFloat(mat_var, value);
         }
     }
@@ -171,7 +170,7 @@ public class SphereBuilder : MonoBehaviour {
         while (visibility != target) {
 
             // With duration 1 a full 0→1 fade takes about one second; duration must not be 0.
-            visibility += (1 * Time.deltaTime / duration) * dir;
+            visibility += (Time.deltaTime / duration) * dir;
 
             if (dir == 1 && visibility > target) visibility = target;
             if (dir == -1 && visibility < target) visibility = target;
@@ -203,7 +202,7 @@ public class SphereBuilder : MonoBehaviour {
 
         while (greyscale != target) {
 
-            greyscale += (1 * Time.deltaTime / duration) * dir;
+            greyscale += (Time.deltaTime / duration) * dir;
             timeTriggerPerc += (Time.deltaTime);
 
             if (dir == 1 && greyscale > target) greyscale = target;
@@ -388,10 +387,9 @@ public class SphereBuilder : MonoBehaviour {
 				}
 
 				while (!www.isDone) {
-						// Each of the 12 faces owns an equal 1/12 share of overall progress
-						// (0.083333336 ≈ 1/12), so face i=4 at half loaded gives 3/12 + 0.5/12 ≈
-						// 0.29.
-						progress = (0.083333336f * (i - 1)) + (www.progress / 12);
+						// Each of the 12 faces owns an equal 1/12 share of overall progress, so face
+						// i=4 at half loaded gives 3/12 + 0.5/12 ≈ 0.29.
+						progress = (1f / 12 * (i - 1)) + (www.progress / 12);
 						yield return null;
 				}
 

@@ -287,7 +287,6 @@ public class VRButtonController : MonoBehaviour, IEnumerable {
 
 				if(currentVRButton != null){
 
-					Transform curTrans = currentVRButton.gameObject.transform;
 					if(currentVRButton.transform.IsChildOf(lastVRButton.gameObject.transform)){
 						// don't hit out, its part of the setup :)
 						Debug.Log("supress hitOut on: " + currentVRButton.gameObject.name + " because current button(" + currentVRButton.transform.name + ") is a child");

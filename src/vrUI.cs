@@ -125,8 +125,7 @@ public class vrUI : MonoBehaviour {
 		tweenpos.ResetToBeginning();
 		tweenpos.PlayForward();
 
-		GameObject b2 = vrUIcenter.gameObject; 
-		TweenScale tweenscale = b2.GetComponent<TweenScale>();
+		TweenScale tweenscale = vrUIcenter.GetComponent<TweenScale>();
 		tweenscale.from = vrUIcenter.transform.localScale;
 		// Scale target is convergence / 1.5, so convergence 1.5 gives a scale of 1.
 		float scalefix = convergence/1.5f;
