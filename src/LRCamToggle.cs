@@ -5,7 +5,7 @@ public class LRCamToggle : MonoBehaviour
     /// <summary>
     /// Left mask saved at press and restored when state is false; zero before any press.
     /// </summary>
-    private int tmpLeftLayerMask;
+    private int savedLeftLayerMask;
   // Start is called before the first frame update
   void Start()
   {
@@ -19,18 +19,18 @@ public class LRCamToggle : MonoBehaviour
 
     private void OnPress(bool state){
         Debug.Log("press: " + state);
-        Camera cam1 = null;
-        Camera cam2 = null;
+        Camera leftCam = null;
+        Camera rightCam = null;
         foreach(var cam in FindObjectsOfType<Camera>()){
             if(cam.stereoTargetEye == StereoTargetEyeMask.Left){
-                cam1 = cam;
-                if(state) tmpLeftLayerMask = cam1.cullingMask;
+                leftCam = cam;
+                if(state) savedLeftLayerMask = leftCam.cullingMask;
             }else if(cam.stereoTargetEye == StereoTargetEyeMask.Right){
-                cam2 = cam;
+                rightCam = cam;
             }
             // Works in either camera order, since the left mask is saved before being overwritten.
-            if(cam1 && cam2){
-                cam1.cullingMask = state ? cam2.cullingMask : tmpLeftLayerMask;
+            if(leftCam && rightCam){
+                leftCam.cullingMask = state ? rightCam.cullingMask : savedLeftLayerMask;
             }
         }
     }

@@ -227,11 +227,11 @@ public class MenuSystem : MonoBehaviour {
 
             // In the editor the mouse position stands in for touch 0, since touches are not
             // reported there.
-            Vector2 mY = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+            Vector2 mousePosition = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
             
                 if (isMouse) {
-                    swipingDistance = mY - lastPosition;
-                    lastPosition = mY;
+                    swipingDistance = mousePosition - lastPosition;
+                    lastPosition = mousePosition;
                 }
                 else {
                     swipingDistance = Input.GetTouch(0).position - lastPosition;

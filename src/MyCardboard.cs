@@ -89,9 +89,9 @@ public class MyCardboard : MonoBehaviour
 
 
 
-        GameObject[] go = GameObject.FindGameObjectsWithTag("startanimation");
+        GameObject[] startAnimations = GameObject.FindGameObjectsWithTag("startanimation");
 
-        foreach (GameObject g in go)
+        foreach (GameObject g in startAnimations)
         {
             UITweener t = g.GetComponent<UITweener>();
             t.PlayReverse();
@@ -118,10 +118,10 @@ public class MyCardboard : MonoBehaviour
 
     public void okFullscreenMessage()
     {
-        GameObject tmpGo = GameObject.Find("dontShowAgain");
-        if (tmpGo)
+        GameObject dontShowToggle = GameObject.Find("dontShowAgain");
+        if (dontShowToggle)
         {
-            bool isOn = tmpGo.GetComponent<UIToggle>().value;
+            bool isOn = dontShowToggle.GetComponent<UIToggle>().value;
             if (isOn) PlayerPrefs.SetInt("dontShowAgain", 1);
         }
     }
@@ -174,10 +174,10 @@ public class MyCardboard : MonoBehaviour
 
         SendMessage("loadViewerSettings");
 
-        AudioListener[] audLis = FindObjectsOfType<AudioListener>();
-        Debug.Log("audiolistener: " + audLis.Length);
+        AudioListener[] audioListeners = FindObjectsOfType<AudioListener>();
+        Debug.Log("audiolistener: " + audioListeners.Length);
         // Turns off this object's listener when another exists, leaving only one active.
-        if (audLis.Length > 1 && GetComponent<AudioListener>())
+        if (audioListeners.Length > 1 && GetComponent<AudioListener>())
         {
             gameObject.GetComponent<AudioListener>().enabled = false;
         }

@@ -6,10 +6,10 @@ public class MyDeviceSettings : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        string tmp = PlayerPrefs.GetString("myDevice");
+        string savedDevice = PlayerPrefs.GetString("myDevice");
         // Defaults to "cardboard" when nothing was saved.
-        if (tmp == string.Empty || tmp == null) device = "cardboard";
-        else device = tmp;
+        if (savedDevice == string.Empty || savedDevice == null) device = "cardboard";
+        else device = savedDevice;
 
         Debug.Log(device);
         UIToggle[] toggles = GetComponentsInChildren<UIToggle>();

@@ -141,18 +141,18 @@ public class MyNetControl : MonoBehaviour{
 	public void OnReceivedBroadcast(string fromAddress, string data) {
 		UnityEngine.Debug.Log("bc from "+fromAddress+" ("+data+")");
 		string[] datas = data.Split(new char[] {':'});
-		string[] adress = fromAddress.Split(new char[] {':'});
+		string[] addressParts = fromAddress.Split(new char[] {':'});
 		// Needs at least three fields and a matching prefix, and ignores everything once a client
 		// is running.
 		if(datas.Length > 2 && datas[0] == bData && NetworkManager.singleton!=null && !clientStarted) {
 			// Takes the fourth ':' field of fromAddress, which assumes an IPv4-mapped form such as
 			// ::ffff:a.b.c.d.
-			string tempAdress = adress[3];
+			string serverAddress = addressParts[3];
 			bool alreadyListed = false;
 			if(autoconnect) {
-				UnityEngine.Debug.Log ("compare: "+NetworkManager.singleton.networkAddress+" "+tempAdress);
+				UnityEngine.Debug.Log ("compare: "+NetworkManager.singleton.networkAddress+" "+serverAddress);
 				// Reconnects only to the server last chosen.
-				if(tempAdress == NetworkManager.singleton.networkAddress) {
+				if(serverAddress == NetworkManager.singleton.networkAddress) {
 					UnityEngine.Debug.Log ("autoreconnect");
 					StartCoroutine(StartClient());
 					hideMenu();
@@ -160,7 +160,7 @@ public class MyNetControl : MonoBehaviour{
 			}
 			else {
 				foreach(vrServer vs in vrServerList) {
-					if(vs.adress == tempAdress) {
+					if(vs.adress == serverAddress) {
 						alreadyListed = true;
 						break;
 					}
@@ -168,7 +168,7 @@ public class MyNetControl : MonoBehaviour{
 				if(!alreadyListed) {
 					UnityEngine.Debug.Log("add new server, port: "+datas[2]);
 					vrServer temp = new vrServer();
-					temp.adress = tempAdress;
+					temp.adress = serverAddress;
 					int port = 0;
 					int.TryParse(datas[1], out port);
 					// A missing or unparsable port drops the broadcast without listing the server.
@@ -204,8 +204,8 @@ public class MyNetControl : MonoBehaviour{
 	public void hideMenu() {
 		GameObject netmenue = GameObject.Find("networkMenue");
 		if(netmenue!=null) {
-			UITweener vvt = netmenue.GetComponent<UITweener>();
-			vvt.PlayReverse();
+			UITweener tween = netmenue.GetComponent<UITweener>();
+			tween.PlayReverse();
 		}
 	}
 	
@@ -243,12 +243,12 @@ public class MyNetControl : MonoBehaviour{
 	void NetworkEvent(string cmd) {
 		Debug.Log("[MyNetCtrl:]:NetEvent:"+cmd);
 		char[] separator = new char[] {':'};
-		string[] allcmds = cmd.Split(separator);
-		string cmd1 = allcmds[0];
-		if(allcmds.Length>1) {
-			string cmd2 = allcmds[1];
-			if(cmd1=="CMD") {
-			switch (cmd2)
+		string[] parts = cmd.Split(separator);
+		string command = parts[0];
+		if(parts.Length>1) {
+			string argument = parts[1];
+			if(command=="CMD") {
+			switch (argument)
 			{
 				case "PauseApp":
 					userNotPresentTimer = 0f;
@@ -263,16 +263,16 @@ public class MyNetControl : MonoBehaviour{
 					break;
 			}
 			}
-			else if(cmd1=="ALIGN") {
+			else if(command=="ALIGN") {
 				// ALIGN takes a whole number of degrees; int.Parse throws on anything else.
-				int value = int.Parse(cmd2);
+				int value = int.Parse(argument);
 				Debug.Log("Align CMD from client to rotate to: "+value);
 				setRotation = true;
 				setRotationValue = value;
 				rotationTimer = 0;
 			}
-			else if(cmd1=="CREATE") {
-				FindObjectOfType<localAPI>().BuildViewByName(cmd2);
+			else if(command=="CREATE") {
+				FindObjectOfType<localAPI>().BuildViewByName(argument);
 			}
 		}
 	}

@@ -75,12 +75,12 @@ public class PinchZoom : MonoBehaviour {
 			float deltaMagnitudeDiff = prevTouchDeltaMag - touchDeltaMag;
 			
 			if(textureMode) {
-				float scal = (scaler.transform.localScale.x - (deltaMagnitudeDiff*0.01f));
+				float scale = (scaler.transform.localScale.x - (deltaMagnitudeDiff*0.01f));
 
 				// Scale is clamped to the zoom range of the field of view, so scale stays between
 				// 0.5 and 2 by default.
-				scal = Mathf.Clamp(scal, fovMin / fovMax, fovMax / fovMin);
-				scaler.transform.localScale = new Vector3(scal,scal,scal);
+				scale = Mathf.Clamp(scale, fovMin / fovMax, fovMax / fovMin);
+				scaler.transform.localScale = new Vector3(scale,scale,scale);
 			}
 			else {
 				// ... change the field of view based on the change in distance between the touches.

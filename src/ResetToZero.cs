@@ -66,8 +66,8 @@ public class ResetToZero : MonoBehaviour {
 			if (resizeToBorder) {
 				UIWidget widget = this.GetComponent<UIWidget>();
 				// Needs an object named "2D_UI" with a UIRoot in the scene.
-				UIRoot Root = GameObject.Find("2D_UI").GetComponent<UIRoot>();
-				int height = Root.activeHeight;
+				UIRoot root = GameObject.Find("2D_UI").GetComponent<UIRoot>();
+				int height = root.activeHeight;
 				widget.height = height+20;
 				widget.width = 1100;
 			}

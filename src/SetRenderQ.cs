@@ -29,13 +29,13 @@ public class SetRenderQ : MonoBehaviour {
 	}
 
 	void SetQueues(){
-		Renderer tR = this.gameObject.GetComponent<Renderer>();
+		Renderer rend = this.gameObject.GetComponent<Renderer>();
 		int index = 0;
 
 		// Shared materials change every renderer using them; materials gives this renderer its own
 		// instances.
 		if(useSharedMaterials){
-			foreach(Material mat in tR.sharedMaterials){
+			foreach(Material mat in rend.sharedMaterials){
 				if(index == 0 && index_0_override != 0){
 					mat.renderQueue = index_0_override;
 				}else if(index== 1 && index_1_override != 0){
@@ -46,7 +46,7 @@ public class SetRenderQ : MonoBehaviour {
 				index ++;
 			}
 		}else{
-			foreach(Material mat in tR.materials){
+			foreach(Material mat in rend.materials){
 				if(index == 0 && index_0_override != 0){
 					mat.renderQueue = index_0_override;
 				}else if(index== 1 && index_1_override != 0){

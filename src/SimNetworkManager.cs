@@ -154,17 +154,17 @@ public class SimNetworkManager : NetworkDiscovery {
 			{
 				// Hosts are keyed by the fourth part of the sender's address split on ':', so one
 				// entry per host.
-				string netNumber = serverParts[3];
-				bool gotIt = false;
+				string serverAddress = serverParts[3];
+				bool alreadyListed = false;
 				foreach (vrServer server in vrServerList)
 				{
-					if (server.adress == netNumber)
+					if (server.adress == serverAddress)
 					{
-						gotIt = true;
+						alreadyListed = true;
 						break;
 					}
 				}
-				if (gotIt)
+				if (alreadyListed)
 				{
 					Debug.Log("got it already");
 				}
@@ -172,7 +172,7 @@ public class SimNetworkManager : NetworkDiscovery {
 				{
 					Debug.Log("add new server, port: " + dataParts[2]);
 					vrServer newOne = new vrServer();
-					newOne.adress = netNumber;
+					newOne.adress = serverAddress;
 					int port = 0;
 					// The port comes from the second data field; a missing or unparsable port
 					// drops the announcement.
@@ -221,10 +221,10 @@ public class SimNetworkManager : NetworkDiscovery {
 	{
 		// Uses the collider last hit by the UI camera, not the parameter, to find the chosen
 		// entry.
-		string serverN = UICamera.lastHit.collider.gameObject.name;
+		string pressedItem = UICamera.lastHit.collider.gameObject.name;
 		foreach (vrServer server in vrServerList)
 		{
-			if (server.adress == serverN)
+			if (server.adress == pressedItem)
 			{
 				NetworkManager.singleton.networkAddress = server.adress;
 				NetworkManager.singleton.networkPort = server.port;

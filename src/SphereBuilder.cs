@@ -162,7 +162,7 @@ public class SphereBuilder : MonoBehaviour {
             yield break;
         }
 
-        List<Material> TEST_mats = getAll();
+        List<Material> fadeMaterials = getAll();
 
         // Dual input blends two textures via _Mix; single input fades a single texture via _Alpha.
         string mat_var = dualInput ? "_Mix" : "_Alpha";
@@ -175,7 +175,7 @@ public class SphereBuilder : MonoBehaviour {
             if (dir == 1 && visibility > target) visibility = target;
             if (dir == -1 && visibility < target) visibility = target;
 
-            foreach (Material m in TEST_mats) {
+            foreach (Material m in fadeMaterials) {
                 m.SetFloat(mat_var, visibility);
             }
 
@@ -436,18 +436,18 @@ public class SphereBuilder : MonoBehaviour {
 
                 alphaPath = alphaPath.Replace(".jpg", "a.jpg");
 
-                WWW wwwALpha = new WWW(alphaPath);
-                while (!wwwALpha.isDone) yield return null;
-                if (wwwALpha.error != null) Debug.Log(wwwALpha.error);
+                WWW wwwAlpha = new WWW(alphaPath);
+                while (!wwwAlpha.isDone) yield return null;
+                if (wwwAlpha.error != null) Debug.Log(wwwAlpha.error);
                 else {
-                    Texture2D alphaTex = wwwALpha.texture;
+                    Texture2D alphaTex = wwwAlpha.texture;
                     alphaTex.wrapMode = TextureWrapMode.Clamp;
 
                     tmpRend.material.SetTexture("_AlphaTex", alphaTex);
 
                     viewToBuild.cubeTextures.Add(alphaTex);
                 }
-                wwwALpha.Dispose();
+                wwwAlpha.Dispose();
             }
             else {
                 tmpRend.material.shader =  (UnlitBG == null) ? sphereMaster.UnlitBG :  UnlitBG;

@@ -39,12 +39,12 @@ public class TouchLook : MonoBehaviour {
 	/// Rescales a touch delta to this frame's duration; a zero touch deltaTime gives NaN or
 	/// infinity, so the raw delta is used then.
 	/// </summary>
-	public static Vector2 FixTouchDelta(Touch aT)
+	public static Vector2 FixTouchDelta(Touch touch)
 	{
-		float dt = Time.deltaTime / aT.deltaTime;
+		float dt = Time.deltaTime / touch.deltaTime;
 		if (float.IsNaN(dt) || float.IsInfinity(dt))
 			dt = 1f;
-		return aT.deltaPosition * dt;
+		return touch.deltaPosition * dt;
 	}
 
 	public void applyHeadRotation() {
@@ -102,8 +102,8 @@ public class TouchLook : MonoBehaviour {
 			Vector3 rotateVector = rotator.transform.localEulerAngles;
 			// Converts pitch to -180..180 before clamping to plus or minus 80 degrees.
 			float upDown = clampAngle(rotateVector.x);
-			float upDown2 = Mathf.Clamp(upDown+y,-limitUD,limitUD);
-			Vector3 xyVector = new Vector3(upDown2, rotateVector.y + x,0);
+			float clampedUpDown = Mathf.Clamp(upDown+y,-limitUD,limitUD);
+			Vector3 xyVector = new Vector3(clampedUpDown, rotateVector.y + x,0);
 			rotator.transform.localEulerAngles = xyVector;
         	if(rootRotation) {
 				// Needs a parent with its own parent, or this throws.

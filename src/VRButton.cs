@@ -107,16 +107,16 @@ public class VRButton : MonoBehaviour {
 		if(colliders != null && colliders.Length > 0){
 			innerCollider = colliders[0];
 			if(colliders.Length > 1){
-				BoxCollider[] colls2 = GetComponents<BoxCollider>();
-				if(colls2.Length > 1){
+				BoxCollider[] boxColliders = GetComponents<BoxCollider>();
+				if(boxColliders.Length > 1){
 					// With two or more box colliders only the first two are compared, by size
 					// vector length.
-					if(colls2[0].size.magnitude < colls2[1].size.magnitude){
-						outerCollider = colls2[1];
+					if(boxColliders[0].size.magnitude < boxColliders[1].size.magnitude){
+						outerCollider = boxColliders[1];
 					}
 					else{
-						innerCollider = colls2[1];
-						outerCollider = colls2[0];
+						innerCollider = boxColliders[1];
+						outerCollider = boxColliders[0];
 					}
 				}
 				else{

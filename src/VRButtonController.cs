@@ -128,9 +128,9 @@ public class VRButtonController : MonoBehaviour, IEnumerable {
 	public void RegisterAllVRButtons(){
 		vrButtonList.Clear();
 		VRButton[] allObjects = Resources.FindObjectsOfTypeAll<VRButton>();
-		foreach(VRButton go in allObjects){
-			RegisterVRButton(go);
-			go.ClickCallback = ButtonClickCallback;
+		foreach(VRButton button in allObjects){
+			RegisterVRButton(button);
+			button.ClickCallback = ButtonClickCallback;
 		}
 	}
 	

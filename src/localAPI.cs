@@ -53,10 +53,10 @@ public class localAPI : MonoBehaviour
 
     void Start()
     {
-        LensFlare[] Lenses = FindObjectsOfType<LensFlare>();
-        if (Lenses.Length > 0)
+        LensFlare[] lenses = FindObjectsOfType<LensFlare>();
+        if (lenses.Length > 0)
         {
-            foreach (LensFlare flare in Lenses)
+            foreach (LensFlare flare in lenses)
             {
                 if (flare)
                 {
@@ -68,7 +68,7 @@ public class localAPI : MonoBehaviour
 
         sphereBuilder.BuildingEnded += BuildingEnded;
 
-        vrView tmpViewMaster = null;
+        vrView masterView = null;
         // In the editor a view flagged isEditorMaster takes priority. If several are flagged, the
         // last one found wins.
         if (Application.isEditor)
@@ -77,7 +77,7 @@ public class localAPI : MonoBehaviour
             {
                 if (view.isEditorMaster)
                 {
-                    tmpViewMaster = view;
+                    masterView = view;
                 }
             }
         }
@@ -85,9 +85,9 @@ public class localAPI : MonoBehaviour
         {
             // The first isMaster view is used only when there is no editor master and API.isViewer
             // is off. Every other view has its activeChilds switched off.
-            if (view.isMaster && tmpViewMaster == null && !API.isViewer)
+            if (view.isMaster && masterView == null && !API.isViewer)
             {
-                tmpViewMaster = view;
+                masterView = view;
             }
             else
             {
@@ -99,9 +99,9 @@ public class localAPI : MonoBehaviour
         }
 
         // In viewer mode no view is built at start.
-        if (!API.isViewer && tmpViewMaster != null)
+        if (!API.isViewer && masterView != null)
         {
-            BuildView(tmpViewMaster);
+            BuildView(masterView);
         }
     }
 
@@ -139,13 +139,13 @@ public class localAPI : MonoBehaviour
 
     public void BuildViewByName(string nameOfGo)
     {
-        foreach (vrView tmpView in views)
+        foreach (vrView view in views)
         {
-            if (tmpView.gameObject.name == nameOfGo)
+            if (view.gameObject.name == nameOfGo)
             {
                 // Unlike BuildView, this starts the build without the same-view and in-progress
                 // checks.
-                StartCoroutine(BuildViewIE(tmpView));
+                StartCoroutine(BuildViewIE(view));
                 break;
             }
         }
@@ -153,11 +153,11 @@ public class localAPI : MonoBehaviour
 
     public void BuildViewByID(int ID)
     {
-        foreach (vrView tmpView in views)
+        foreach (vrView view in views)
         {
-            if (tmpView.id == ID)
+            if (view.id == ID)
             {
-                StartCoroutine(BuildViewIE(tmpView));
+                StartCoroutine(BuildViewIE(view));
                 break;
             }
         }

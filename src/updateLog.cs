@@ -38,12 +38,12 @@ public class UpdateLog : MonoBehaviour {
         string localpath = Application.persistentDataPath + "/OpenMovieVR_updatelog.txt";
         long now = System.DateTime.Now.Ticks;
         bool tryOffline = false;
-        string tmpLast = PlayerPrefs.GetString("lastupdate");
+        string storedLastUpdate = PlayerPrefs.GetString("lastupdate");
 
         long lastUpdate;
-        if (tmpLast == String.Empty)
+        if (storedLastUpdate == String.Empty)
         {
-            Debug.Log("no last update found: " + tmpLast);
+            Debug.Log("no last update found: " + storedLastUpdate);
             // With no stored timestamp the age is zero, so the empty check below forces the first
             // download.
             lastUpdate = now;
@@ -53,7 +53,7 @@ public class UpdateLog : MonoBehaviour {
             lastUpdate = Convert.ToInt64(PlayerPrefs.GetString("lastupdate"));
         }
 
-        if ((now - lastUpdate) > period || tmpLast == String.Empty)
+        if ((now - lastUpdate) > period || storedLastUpdate == String.Empty)
         {
             WWW www = new WWW(link);
 
@@ -112,10 +112,10 @@ public class UpdateLog : MonoBehaviour {
     void WriteLog(string input)
     {
         SimpleJSON.JSONNode jsonObject = StaticTools.tryParseJson(input);
-        int LogLength = jsonObject["log"].Count;
+        int logLength = jsonObject["log"].Count;
         string output = string.Empty;
         // Clamped so the loop never reads past the end of the log array.
-        if (entriesToShow > LogLength) entriesToShow = LogLength;
+        if (entriesToShow > logLength) entriesToShow = logLength;
 
         for (int i = 0; i < entriesToShow; i++)
         {

@@ -115,9 +115,9 @@ public class vrUI : MonoBehaviour {
 	}
 
 	public void adjustVRui(float convergence) {
-		GameObject b = vrui.transform.GetChild(0).gameObject; 
-		TweenPosition tweenpos = b.GetComponent<TweenPosition>();
-		tweenpos.from = b.transform.localPosition;
+		GameObject firstChild = vrui.transform.GetChild(0).gameObject; 
+		TweenPosition tweenpos = firstChild.GetComponent<TweenPosition>();
+		tweenpos.from = firstChild.transform.localPosition;
 		// Depth scales with convergence; for convergence 1 the target z is 359.99973 - 0.25.
 		float zOffset = 359.99973f*convergence;
 		zOffset -= (convergence/4f);
